@@ -8,6 +8,7 @@ using System.Diagnostics;
 using I2.Loc;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
+using LabCave = AlleTro;
 public class AppEventHandler : MonoBehaviour, MobusiMediationDelegate
 {
 	private static AppEventHandlerData appData;
@@ -525,6 +526,11 @@ public class AppEventHandler : MonoBehaviour, MobusiMediationDelegate
         }
 
 		LabCave.Bridge.loadCurrentPlayerScore (appData.LeaderboardId);
+
+		if (!achievementsLoaded)
+		{
+			InitAchievements();
+		}
 
         for (int i = 0; i < AchievementPoints.Length; i++)
         {

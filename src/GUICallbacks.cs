@@ -294,11 +294,11 @@ public class GUICallbacks : MonoBehaviour {
 					GameAttribute.gameAttribute.bill-= (GameController.instace.GetSaveMeCost() - bill);
 				}
 
-				// A cost of zero is a free revive; only that branch increments saveMeCount here.
-				// The paid branch logs saveMeCount+1 and leaves the count to other code.
+				// A cost of zero is a free revive. Both branches count the revive, so the price rises.
 				if(GameController.instace.GetSaveMeCost() > 0) {
 					AlleTro.Bridge.logEventGoogleAnalytics("SaveMe_"+(GameAttribute.Instance.saveMeCount+1), (BossManager.Instance.BossIsOnScene ? "Boss":"Level")+BossManager.Instance.GameLevel, "Bucks_"+GameController.Instance.GetSaveMeCost()+"_0_NR_0");
 					AlleTro.Bridge.logEventGoogleAnalytics("BucksBalanceChange", "SaveMe-"+GameController.Instance.GetSaveMeCost(), (GameData.LoadBill()+GameAttribute.gameAttribute.bill).ToString(),null);
+					GameAttribute.gameAttribute.saveMeCount++;
 				}else {
 					GameAttribute.gameAttribute.saveMeCount++;
 					AlleTro.Bridge.logEventGoogleAnalytics("SaveMe_1_Free", (BossManager.Instance.BossIsOnScene ? "Boss":"Level")+BossManager.Instance.GameLevel, "Bucks_0_0_NR_0");
@@ -329,11 +329,10 @@ public class GUICallbacks : MonoBehaviour {
 					int totBill = GameData.LoadBill()+GameAttribute.gameAttribute.bill;
 					int nutsToBuy = GameController.instace.GetSaveMeCost()-totBill;
 					
-					// The search starts at index 1, so pack 0 is never offered. The first pack
-					// that covers the shortfall is picked, which is the smallest one only if
-					// BuckPacks is sorted by amount. If none covers it, no dialog opens and the
-					// countdown stays paused.
-					for (int i = 1; i < Purchases.PurchasesManager.Instance.BuckPacks.Length; i++) {
+					// The first pack that covers the shortfall is picked, which is the smallest one
+					// only if BuckPacks is sorted by amount. If none covers it, no dialog opens and
+					// the countdown stays paused.
+					for (int i = 0; i < Purchases.PurchasesManager.Instance.BuckPacks.Length; i++) {
 						if(totBill+Purchases.PurchasesManager.Instance.BuckPacks[i].BucksAmount >= GameController.instace.GetSaveMeCost()) {
 							
 							// The offer with a price is shown only when the store is loaded and

@@ -40,17 +40,15 @@ public class SocialRewardController : MonoBehaviour {
 				if (socialNetworkName != "Weibo")
 				{
 					Debug.Log(socialNetworkName);
-					// initGuiFor runs only when the platform is not Android, and GooglePlus is
-					// hidden there instead of being set up.
-					if(Application.platform != RuntimePlatform.Android){
-						if (socialNetworkName == "GooglePlus")
-						{
-							socialNetworkButtons ["GooglePlus"].SetActive (false);
-						}
-						else
-						{
-							initGuiFor(socialNetworkName);
-						}
+					// initGuiFor runs on every platform, but GooglePlus is hidden off Android
+					// instead of being set up.
+					if (socialNetworkName == "GooglePlus" && Application.platform != RuntimePlatform.Android)
+					{
+						socialNetworkButtons ["GooglePlus"].SetActive (false);
+					}
+					else
+					{
+						initGuiFor(socialNetworkName);
 					}
 
 				}
@@ -79,14 +77,15 @@ public class SocialRewardController : MonoBehaviour {
 
 	void SetChineseButtons()
 	{
-		// Both branches use the Android layouts whatever the platform.
+		// Android uses the Android layouts, every other platform the iOS ones.
+		bool android = Application.platform == RuntimePlatform.Android;
 		switch (LocalizationManager.CurrentLanguage)
 		{
 		case "Chinese (Simplified)":
-			SetChineseSimpleAndroid ();
+			if (android) SetChineseSimpleAndroid (); else SetChineseSimpleIOS ();
 			break;
 		case "Chinese (Traditional)":
-			SetChineseTraditionalAndroid ();
+			if (android) SetChineseTraditionalAndroid (); else SetChineseTraditionalIOS ();
 			break;
 		default:
 				break;

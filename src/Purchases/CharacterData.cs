@@ -52,7 +52,7 @@ namespace Purchases
 			}
 			if(logAnalytics){
 				if(currency == CurrencyType.RealMoney){
-					ProductTemplate pt = Bridge.GetProductById(AppEventHandlerData.Instance.BundleId + ProductId);
+					ProductTemplate pt = Bridge.GetProductById(AppEventHandlerData.Instance.BundleIdPurchases + ProductId);
 					// Event names are 1-based: index 2 with id "x" gives "3_Skin_x".
 					Bridge.logRealMoneyPurchase((index+1).ToString()+"_Skin_"+id,1,"Skins",pt.GetPrice(),pt.GetCurrencyCode(),null);
 				}else{
