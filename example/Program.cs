@@ -130,7 +130,7 @@ public static class Program
 		Console.WriteLine("run: " + (run.isPlaying ? "playing" : "not playing") + (run.pause ? " paused" : "") + (run.suspended ? " suspended" : "")
 			+ ", life " + run.life + ", distance " + (int)run.distance + ", bills " + run.bill + ", revives " + run.saveMeCount + ", sound " + (GameData.LoadSound() ? "on" : "off")
 			+ (SoundManager.Instance.paused ? " (paused)" : ""));
-		Console.WriteLine("buttons: " + string.Join(" ", Engine.Objects.Where(o => Shown(o) && (o.GetComponent<UIButton>() != null || o.name.EndsWith("Button"))).Select(o => o.name)));
+		Console.WriteLine("shown: " + string.Join(" ", Engine.Objects.Where(o => Shown(o) && (o.GetComponent<UIButton>() != null || o.name.EndsWith("Button") || o.name.EndsWith("Spark"))).Select(o => o.name)));
 		foreach (Dialog d in UnityEngine.Object.FindObjectsOfType<Dialog>())
 			Console.WriteLine("dialog: [" + d.title + "] " + d.text + " (" + d.acceptText + (string.IsNullOrEmpty(d.cancelText) ? "" : " / " + d.cancelText) + ")");
 		List<string> calls = AlleTro.Bridge.Calls;

@@ -42,9 +42,10 @@ public class UsePowerUpViewController : MonoBehaviour
 		}
 	}
 
+	/// <summary>Short of bills nothing is bought: the shop does not open over the run.</summary>
 	private void Buy(string powerUp, int price)
 	{
-		if (ShopCharacter.Instance.Pay(price, CurrencyType.Bills))
+		if (GameData.LoadBill() >= price && ShopCharacter.Instance.Pay(price, CurrencyType.Bills))
 		{
 			GameData.SavePowerUp(powerUp, GameData.LoadPowerUp(powerUp) + 1);
 			GameData.SaveToDisk();
