@@ -62,10 +62,12 @@ public static class Program
 	{
 		int p = Array.IndexOf(args, "--platform");
 		if (p >= 0) Application.platform = Enum.Parse<RuntimePlatform>(args[p + 1]);
+		int l = Array.IndexOf(args, "--language");
+		if (l >= 0) I2.Loc.LocalizationManager.CurrentLanguage = args[l + 1];
 		Console.WriteLine("Platform " + Application.platform + ", saved game in " + Application.persistentDataPath);
 		Scene.Build();
 		Scene.Frames(0.1f);
-		Console.WriteLine("Commands: tap HANDLER [BUTTON], swipe GRID STEPS, yes, no, pause, resume, escape, wait SECONDS, move, screen, quit");
+		Console.WriteLine("Commands: tap HANDLER [BUTTON], swipe GRID STEPS, yes, no, pause, resume, escape, signout, wait SECONDS, move, screen, quit");
 		while (!Application.isQuitting)
 		{
 			Console.Write("> ");
@@ -100,6 +102,7 @@ public static class Program
 			case "pause": Engine.Broadcast("OnApplicationPause", true); break;
 			case "resume": Engine.Broadcast("OnApplicationPause", false); break;
 			case "escape": Input.ReleaseKey(KeyCode.Escape); break;
+			case "signout": AlleTro.Bridge.DisconnectPlayer(); break;
 			case "wait": Scene.Frames(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture)); break;
 			case "move":
 				Transform track = GameObject.Find("Track").transform;
