@@ -36,16 +36,24 @@ public static class Scene
 		track.AddComponent<TrackAnimator>();
 	}
 
-	/// <summary>A tap: the button (if named) is the current one while its handler runs.</summary>
+	/// <summary>A tap: the button (if named) is the current one while its handler runs. A hidden button can't be tapped.</summary>
 	public static void Tap(string handler, string button = null)
 	{
-		GameObject pressed = button == null ? null : GameObject.Find(button);
+		GameObject pressed = button == null ? null : Engine.Objects.FirstOrDefault(o => o.name == button);
 		if (button != null && pressed == null) throw new ArgumentException("no button " + button);
+		if (pressed != null && !Shown(pressed)) throw new ArgumentException("button " + button + " is not shown");
 		UIButton.current = pressed == null ? null : pressed.GetComponent<UIButton>() ?? pressed.AddComponent<UIButton>();
 		MonoBehaviour target = Engine.Objects.Where(o => o.activeSelf).SelectMany(o => new MonoBehaviour[] { o.GetComponent<GUICallbacks>(), o.GetComponent<SocialRewardController>(), o.GetComponent<Dialog>() })
 			.LastOrDefault(c => c != null && c.GetType().GetMethod(handler) != null);
 		if (target == null) throw new ArgumentException("no handler " + handler);
 		target.GetType().GetMethod(handler).Invoke(target, null);
+	}
+
+	/// <summary>Shown: the object and all its parents are active.</summary>
+	public static bool Shown(GameObject o)
+	{
+		for (Transform t = o.transform; t != null; t = t.parent) if (!t.gameObject.activeSelf) return false;
+		return true;
 	}
 
 	public static void Frames(float seconds)
@@ -67,14 +75,14 @@ public static class Program
 		Console.WriteLine("Platform " + Application.platform + ", saved game in " + Application.persistentDataPath);
 		Scene.Build();
 		Scene.Frames(0.1f);
-		Console.WriteLine("Commands: tap HANDLER [BUTTON], swipe GRID STEPS, yes, no, pause, resume, escape, signout, wait SECONDS, move, screen, quit");
+		Console.WriteLine("Commands: tap HANDLER [BUTTON], swipe GRID STEPS, yes, no, pause, resume, escape, signout, crash, bills N, wait SECONDS, move, screen, quit");
 		while (!Application.isQuitting)
 		{
 			Console.Write("> ");
 			string line = Console.ReadLine();
 			if (line == null) break;
 			if (Console.IsInputRedirected) Console.WriteLine(line);
-			string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			string[] w = line.Split('#')[0].Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length == 0) continue;
 			try
 			{
@@ -103,6 +111,8 @@ public static class Program
 			case "resume": Engine.Broadcast("OnApplicationPause", false); break;
 			case "escape": Input.ReleaseKey(KeyCode.Escape); break;
 			case "signout": AlleTro.Bridge.DisconnectPlayer(); break;
+			case "crash": GameAttribute.gameAttribute.Hit(); break;
+			case "bills": GameAttribute.gameAttribute.PickUpBills(int.Parse(w[1])); break;
 			case "wait": Scene.Frames(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture)); break;
 			case "move":
 				Transform track = GameObject.Find("Track").transform;
@@ -131,20 +141,15 @@ public static class Program
 			+ (GameData.LoadNoAds() ? " noads" : "") + (GameData.LoadCoinsx2() ? " doublecoins" : "") + ", missions done: "
 			+ string.Join(" ", Missions.instance.slots.Select(m => m.completed ? "yes" : "no")) + ", free box " + GameObject.Find("FreeBoxButton").GetComponent<UILabel>().text);
 		Console.WriteLine("run: " + (run.isPlaying ? "playing" : "not playing") + (run.pause ? " paused" : "") + (run.suspended ? " suspended" : "")
-			+ ", life " + run.life + ", distance " + (int)run.distance + ", bills " + run.bill + ", revives " + run.saveMeCount + ", sound " + (GameData.LoadSound() ? "on" : "off")
+			+ ", life " + run.life + ", distance " + (int)run.distance + ", bills " + run.bill + ", revives " + run.saveMeCount
+			+ (run.nitroTime > 0 ? ", nitro" : "") + (run.shield ? ", shield" : "") + (run.fullMultiply ? ", full multiply" : "") + ", sound " + (GameData.LoadSound() ? "on" : "off")
 			+ (SoundManager.Instance.paused ? " (paused)" : ""));
-		Console.WriteLine("shown: " + string.Join(" ", Engine.Objects.Where(o => Shown(o) && (o.GetComponent<UIButton>() != null || o.name.EndsWith("Button") || o.name.EndsWith("Spark"))).Select(o => o.name)));
+		Console.WriteLine("shown: " + string.Join(" ", Engine.Objects.Where(o => Scene.Shown(o) && (o.GetComponent<UIButton>() != null || o.name.EndsWith("Button") || o.name.EndsWith("Spark"))).Select(o => o.name)));
 		foreach (Dialog d in UnityEngine.Object.FindObjectsOfType<Dialog>())
 			Console.WriteLine("dialog: [" + d.title + "] " + d.text + " (" + d.acceptText + (string.IsNullOrEmpty(d.cancelText) ? "" : " / " + d.cancelText) + ")");
 		List<string> calls = AlleTro.Bridge.Calls;
 		Console.WriteLine("stand-ins asked: " + string.Join("; ", calls.Skip(callsShown)) + (MobusiMediation.Shown.Count > 0 ? "; ads shown: " + string.Join(" ", MobusiMediation.Shown) : ""));
 		callsShown = calls.Count;
-	}
-
-	static bool Shown(GameObject o)
-	{
-		for (Transform t = o.transform; t != null; t = t.parent) if (!t.gameObject.activeSelf) return false;
-		return true;
 	}
 
 	static string Items(PurchaseInfo[] items, int current)

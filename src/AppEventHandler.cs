@@ -968,7 +968,7 @@ public class AppEventHandler : MonoBehaviour, MobusiMediationDelegate
 		return addRaces;
 	}
 
-	private void ShowPromotion ()
+	public void ShowPromotion ()
 	{
 		if (isiOSorAndroid && !GameData.LoadTutorial() && !GameData.LoadNoAds()) 
 		{

@@ -18,8 +18,8 @@ public class AppEventHandlerData
 		}
 	}
 
-	public string GameName = "Bandit Run";
-	public string BundleId = "com.example.banditrun";
+	public string GameName = "Example Runner";
+	public string BundleId = "com.example.runner";
 	// Store ids are the plain product ids.
 	public string BundleIdPurchases = string.Empty;
 	public string BundleVersion = "1.2";

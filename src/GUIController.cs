@@ -82,9 +82,10 @@ public class GUIController : MonoBehaviour
 		ShowBanner();
 	}
 
+	// A suspended run holds the countdown until it comes back.
 	void Update()
 	{
-		if (resuming)
+		if (resuming && !GameAttribute.gameAttribute.suspended)
 		{
 			resumeCountDown -= Time.deltaTime;
 			if (resumeCountDown <= 0)
@@ -226,11 +227,11 @@ public class GUIController : MonoBehaviour
 	public void ShieldSpark() { sparks["ShieldSpark"].SetActive(true); }
 	public void FullMultSpark() { sparks["FullMultSpark"].SetActive(true); }
 
-	/// <summary>The free box button shows FREE, or the time (UTC) of the next free box.</summary>
+	/// <summary>The free box button shows FREE, or the local time of the next free box.</summary>
 	public void FreeBox()
 	{
 		freeBoxLabel.text = ShopCharacter.Instance.IsFreeBoxAvailable() ? "FREE" :
-			(ShopCharacter.Instance.MaxFreeBoxes() ? ShopCharacter.Instance.GetNextFreeBoxResetTime() : ShopCharacter.Instance.GetNextFreeBoxTime()).ToString("HH:mm");
+			(ShopCharacter.Instance.MaxFreeBoxes() ? ShopCharacter.Instance.GetNextFreeBoxResetTime() : ShopCharacter.Instance.GetNextFreeBoxTime()).ToLocalTime().ToString("HH:mm");
 	}
 
 	/// <summary>A banner shows while its pack is not owned.</summary>

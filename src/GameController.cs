@@ -69,10 +69,15 @@ public class GameController : MonoBehaviour
 		attribute.bill = 0;
 		attribute.distance = 0;
 		attribute.saveMeCount = 0;
+		attribute.nitroTime = 0;
+		attribute.shield = attribute.fullMultiply = false;
 		Bridge.logScreenGoogleAnalytics("Run", null);
 	}
 
-	/// <summary>Ends the run: the run's bills are banked and the high score kept.</summary>
+	/// <summary>
+	/// Ends the run: the run's bills are banked and the high score kept. The race is counted, with
+	/// an interstitial after RacesBetweenAds races, and the menu's ad timer starts again.
+	/// </summary>
 	public void EndPlaying()
 	{
 		GameAttribute attribute = GameAttribute.gameAttribute;
@@ -90,6 +95,13 @@ public class GameController : MonoBehaviour
 			GUIController.instance.SetHighScore(GameData.LoadHighScore());
 		}
 		GameData.SaveToDisk();
+		AppEventHandler.UpdateAddRaces();
+		AppEventHandler.ResetAdvertisingTimer();
+		if (AppEventHandler.GetAddRaces() > AppEventHandler.RacesBetweenAds)
+		{
+			AppEventHandler.RasetAddRaces();
+			AppEventHandler.Instance.ShowPromotion();
+		}
 	}
 
 	/// <summary>The first revive of a run is free; each one after costs more.</summary>

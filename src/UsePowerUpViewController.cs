@@ -19,27 +19,32 @@ public class UsePowerUpViewController : MonoBehaviour
 	private int shieldPrice = 5;
 	[SerializeField]
 	private int fullMultiplyPrice = 10;
+	[SerializeField]
+	private float nitroTime = 5.0f;
 
 	void Awake()
 	{
 		instance = this;
 	}
 
-	public void UseNitro() { Use("Impulse"); }
-	public void UseShield() { Use("Shield"); }
-	public void UseFullMultiply() { Use("FullMultiply"); }
+	public void UseNitro() { if (Use("Impulse")) GameAttribute.gameAttribute.nitroTime = nitroTime; }
+	public void UseShield() { if (Use("Shield")) GameAttribute.gameAttribute.shield = true; }
+	public void UseFullMultiply() { if (Use("FullMultiply")) GameAttribute.gameAttribute.fullMultiply = true; }
 	public void BuyNitro() { Buy("Impulse", nitroPrice); }
 	public void BuyShield() { Buy("Shield", shieldPrice); }
 	public void BuyFullMultiply() { Buy("FullMultiply", fullMultiplyPrice); }
 
-	private void Use(string powerUp)
+	/// <summary>Takes a stocked power-up for the run; false when none is stocked or no run plays.</summary>
+	private bool Use(string powerUp)
 	{
 		int stock = GameData.LoadPowerUp(powerUp);
 		if (stock > 0 && GameController.Instance.IsPlaying())
 		{
 			GameData.SavePowerUp(powerUp, stock - 1);
 			SoundManager.Instance.Play(powerUp);
+			return true;
 		}
+		return false;
 	}
 
 	/// <summary>Short of bills nothing is bought: the shop does not open over the run.</summary>

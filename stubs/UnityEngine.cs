@@ -364,7 +364,7 @@ namespace UnityEngine
 			set { reachabilitySet = value; }
 		}
 
-		public static string persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "unity3d", AppDomain.CurrentDomain.FriendlyName);
+		public static string persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "unity3d", AppDomain.CurrentDomain.FriendlyName);
 
 		public static bool isQuitting { get { return quitRequested; } }
 

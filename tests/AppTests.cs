@@ -19,7 +19,7 @@ public class AppTests : GameTest
 		GameData.SaveTutorial(false);
 		Start(Android);
 		GoogleAnalyticsV3 ga = UnityEngine.Object.FindObjectOfType<GoogleAnalyticsV3>();
-		Assert.Equal("UA-00000000-1 Bandit Run 1.2", string.Join(" ", ga.androidTrackingCode, ga.productName, ga.bundleVersion));
+		Assert.Equal("UA-00000000-1 Example Runner 1.2", string.Join(" ", ga.androidTrackingCode, ga.productName, ga.bundleVersion));
 		Assert.All(new[] { "noads", "reddilo", "darkbrownovi", "pack02", "coins1000", "bucks150" }, id => Assert.NotNull(Bridge.GetProductById(id)));
 		Assert.True(Bridge.IsPlayerConnected && GameData.LoadPlayerConnectionAttemps() == 1);
 		Assert.Equal(2, Count("RequestNotificationPermissions()") + Count("ApplicationIconBadgeNumber(0)"));

@@ -23,7 +23,7 @@ public class PurchaseTests : GameTest
 	{
 		Tap("OnClickPlay");
 		GameAttribute.gameAttribute.saveMeCount = revives;
-		GameAttribute.gameAttribute.life = 0;
+		GameAttribute.gameAttribute.Hit();
 		Frames();
 	}
 
@@ -123,10 +123,12 @@ public class PurchaseTests : GameTest
 	public void StoreButtons()
 	{
 		Start();
-		string[] taps = { "OnClickMMNoAds::noads", "OnClickGPCoinsx2::doublecoins", "OnClickPackCoins:BuyCoins2:coins12000",
-			"OnClickPackBills:BuyBills0:bucks10", "OnClickPack:Banner0:boostpackoffer", "OnClickPack:Banner1:unlockalloffer", "OnClickPack:Banner2:starterpackoffer" };
+		string[] taps = { "OnClickMMNoAds::noads", "OnClickGPCoinsx2::doublecoins", "OnClickPack:Banner0:boostpackoffer", "OnClickPack:Banner1:unlockalloffer",
+			"OnClickPack:Banner2:starterpackoffer", "OnClickPackCoins:BuyCoins2:coins12000", "OnClickPackBills:BuyBills0:bucks10" };
 		foreach (string[] t in taps.Select(s => s.Split(':')))
 		{
+			if (t[1] == "BuyCoins2") Gui.OpenPanelCoins();
+			if (t[1] == "BuyBills0") Gui.OpenPanelBills();
 			ShopCharacter.instance.buying = false;
 			Tap(t[0], t[1] == "" ? null : t[1]);
 			Assert.True(ShopCharacter.instance.buying);
@@ -163,15 +165,17 @@ public class PurchaseTests : GameTest
 	[Fact]
 	public void PackGrantRestoreAndRefund()
 	{
-		Bridge.SetBoughtByTest("starterpackoffer");
+		foreach (string id in new[] { "starterpackoffer", "darkbrownovi", "reddilo" }) Bridge.SetBoughtByTest(id);
 		GameData.SavePackUnlocked("AllSkins", true);
 		GameData.SaveUnlockSkin(true, 2);
 		Start();
 		Frames(2);
 		Assert.True(GameData.IsPackUnlocked("StarterOffer"));
-		Assert.Equal(0, GameData.LoadCoins());
 		Assert.False(GameData.IsPackUnlocked("AllSkins") || Shop.Characters[1].IsUnlocked);
-		Assert.True(Shop.Characters[2].IsUnlocked);
+		Assert.True(Shop.Characters[2].IsUnlocked && Shop.Characters[3].IsUnlocked && Shop.Vehicles[3].IsUnlocked);
+		Bridge.restorePurchases();
+		Frames();
+		Assert.Equal(0, GameData.LoadCoins());
 
 		Buy("unlockall");
 		Frames();

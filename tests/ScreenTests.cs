@@ -13,7 +13,7 @@ public class ScreenTests : GameTest
 
 	static void Die()
 	{
-		Run.life = 0;
+		Run.Hit();
 		Frames(1);
 	}
 
@@ -62,11 +62,11 @@ public class ScreenTests : GameTest
 		Frames(1);
 		Assert.False(Gui.panels["Wait"].activeSelf);
 		Tap("OnClickMail");
-		Assert.Contains("sendMail(Bandit Run support (ANDROID - V1.2), support@games-one.example)", Bridge.Calls);
+		Assert.Contains("sendMail(Example Runner support (ANDROID - V1.2), support@games-one.example)", Bridge.Calls);
 		Tap("OnClickPlay");
 		Run.distance = 123.9f;
 		Tap("OnClickGPShare");
-		Assert.Contains("startShareIntent(Share, I ran 123 metres in #BanditRun! Can you beat me?)", Bridge.Calls);
+		Assert.Contains("startShareIntent(Share, I ran 123 metres in #ExampleRunner! Can you beat me?)", Bridge.Calls);
 	}
 
 	[Fact]
@@ -75,11 +75,11 @@ public class ScreenTests : GameTest
 		Start();
 		Tap("OnClickGPPause");
 		Tap("OnClickPlay");
-		Run.life = 0;
+		Run.Hit();
 		Tap("OnClickGPPause");
 		Tap("OnClickGPSuspend");
 		Assert.False(Run.pause || Run.suspended || Gui.IsPanelPause());
-		Run.life = 1;
+		Tap("OnClickGPSaveMe");
 		Tap("OnClickGPPause");
 		Assert.True(Run.pause && Gui.IsPanelPause());
 		Tap("OnClickGPResume");
@@ -179,6 +179,39 @@ public class ScreenTests : GameTest
 	}
 
 	[Fact]
+	public void RunRules()
+	{
+		GameData.SaveTutorial(false);
+		Start(RuntimePlatform.Android);
+		Frames(150);
+		foreach (string p in new[] { "Impulse", "Shield", "FullMultiply" }) GameData.SavePowerUp(p, 1);
+		Tap("OnClickPlay");
+		Run.PickUpBills(2);
+		Tap("OnClickGPUseShield");
+		Run.Hit();
+		Tap("OnClickGPUseFullMultiply");
+		Run.PickUpBills(2);
+		Assert.Equal((1f, 6), (Run.life, Run.bill));
+		Tap("OnClickGPUseImpulse");
+		Frames(50);
+		Assert.Equal(20, Run.distance, 1);
+		Run.Hit();
+		Assert.Equal(0, Run.life);
+		Tap("OnClickGPHome");
+		Tap("OnClickPlay");
+		Run.PickUpBills(1);
+		Assert.Equal(1, Run.bill);
+		Tap("OnClickGPPause");
+		Tap("OnClickGPResume");
+		Tap("OnClickGPSuspend");
+		Frames(200);
+		Assert.True(Run.pause && Gui.IsResuming());
+		Assert.Single(MobusiMediation.Shown);
+		Tap("OnClickGPBack");
+		Assert.Equal(2, MobusiMediation.Shown.Count);
+	}
+
+	[Fact]
 	public void ResumeCountdown()
 	{
 		Start();
@@ -198,7 +231,7 @@ public class ScreenTests : GameTest
 		Start();
 		Tap("OnClickPlay");
 		GameData.SaveBill(7);
-		Run.bill = 10;
+		Run.PickUpBills(10);
 		string bills = "";
 		for (int i = 0; i < 4; i++)
 		{
@@ -218,7 +251,7 @@ public class ScreenTests : GameTest
 	{
 		Start(RuntimePlatform.Android);
 		Tap("OnClickPlay");
-		Run.bill = 3;
+		Run.PickUpBills(3);
 		Run.saveMeCount = 3;
 		Die();
 		Tap("OnClickGPSaveMe");

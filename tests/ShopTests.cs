@@ -22,7 +22,9 @@ public class ShopTests : GameTest
 		GameData.SaveBill(25);
 		Focus("CarGrid", 1);
 		Focus("SkinGrid", 2);
+		Gui.OpenPanelCar();
 		Tap("OnClickMMBuyCar", "BuyCarButton");
+		Gui.OpenPanelSkin();
 		Tap("OnClickMMBuySkin", "BuySkinButton");
 		Assert.True(Shop.Vehicles[1].IsUnlocked && Shop.Characters[2].IsUnlocked);
 		Assert.Equal((1, 2, 0, 5), (GameData.LoadCurrentCar(), GameData.LoadCurrentSkin(), GameData.LoadCoins(), GameData.LoadBill()));
@@ -34,17 +36,22 @@ public class ShopTests : GameTest
 		Start();
 		Shop.UnlockCharacter(1, false, true);
 		Focus("SkinGrid", 1);
+		Gui.OpenPanelSkin();
 		Tap("OnClickMMBuySkin", "BuySkinButton");
 		Focus("CarGrid", 1);
+		Gui.OpenPanelCar();
 		Tap("OnClickMMBuyCar", "BuyCarButton");
 		Assert.True(Gui.IsPanelCoins());
 		Focus("SkinGrid", 1);
+		Gui.OpenPanelSkin();
 		Tap("OnClickMMBuySkin", "BuySkinButton");
 		Assert.True(Gui.IsPanelBills());
 		Assert.Equal((0, 1), (GameData.LoadCurrentCar(), GameData.LoadCurrentSkin()));
+		Assert.Throws<ArgumentException>(() => Tap("OnClickMMBuySkin", "BuySkinButton"));
 
 		Bridge.SetBoughtByTest("reddilo");
 		Focus("SkinGrid", 1);
+		Gui.OpenPanelSkin();
 		Tap("OnClickMMBuySkin", "BuySkinButton");
 		Frames();
 		Assert.True(Shop.Characters[3].IsUnlocked);
@@ -56,6 +63,7 @@ public class ShopTests : GameTest
 	{
 		Start();
 		GameData.SaveBill(12);
+		Gui.OpenPanelMission();
 		Tap("OnClickMMBuyMission", "BuyMission1");
 		Assert.Equal(new[] { false, true, false }, Done());
 		Assert.Equal((true, 2), (GameData.LoadMissionCompleted(1), GameData.LoadBill()));
@@ -66,9 +74,12 @@ public class ShopTests : GameTest
 	{
 		Start();
 		GameData.SaveBill(12);
+		Gui.OpenPanelCar();
 		Tap("OnClickMMBuyMission", "BuyCarButton");
+		Gui.OpenPanelMission();
 		Tap("OnClickMMBuyMission", "BuyMission2");
 		Assert.True(Gui.IsPanelBills());
+		Gui.OpenPanelMission();
 		Tap("OnClickMMBuyMission", "BuyMission0");
 		Tap("OnClickMMBuyMission", "BuyMission0");
 		Assert.Equal(new[] { true, false, false }, Done());
@@ -192,7 +203,7 @@ public class ShopTests : GameTest
 		Assert.Equal("Video unavailable", LastDialog.title);
 
 		Tap("OnClickPlay");
-		GameAttribute.gameAttribute.life = 0;
+		GameAttribute.gameAttribute.Hit();
 		Frames();
 		Tap("OnClickGPSaveMeVideo");
 		Frames(2);

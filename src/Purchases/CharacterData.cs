@@ -36,10 +36,10 @@ namespace Purchases
 				GameData.SaveUnlockSkin(true, index);
 				GameData.SaveToDisk();
 			}
-			// A skin is unlocked by its own flag or by either all-skins pack.
+			// A skin is unlocked by its own flag, by either all-skins pack, or while the store holds it.
 			isUnLocked = GameData.LoadUnlockSkin(index) ||
 				GameData.IsPackUnlocked("AllSkins") ||
-					GameData.IsPackUnlocked("AllSkinsShop");
+					GameData.IsPackUnlocked("AllSkinsShop") || Bridge.IsProductPurchased(ProductBundle);
 		}
 		#endregion
 		

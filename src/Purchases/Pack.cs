@@ -33,8 +33,14 @@ namespace Purchases
 		public string GameDataId { get { return gameDataId; } }
 		public int BucksAmount { get { return bucks; } }
 
+		/// <summary>Grants the contents, except for a non-consumable pack already owned (a restore).</summary>
 		public void OnPackBought(bool logAnalytics)
 		{
+			if (!isConsumable && GameData.IsPackUnlocked(gameDataId))
+			{
+				OnPackRestored();
+				return;
+			}
 			GameData.SaveCoins(GameData.LoadCoins() + coins);
 			GameData.SaveBill(GameData.LoadBill() + bucks);
 			GameData.SavePowerUp("Impulse", GameData.LoadPowerUp("Impulse") + impulses);

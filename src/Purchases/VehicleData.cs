@@ -16,7 +16,8 @@ namespace Purchases
 			}
 			isUnLocked = GameData.LoadUnlockCar(index) ||
 				GameData.IsPackUnlocked("AllCars") ||
-					GameData.IsPackUnlocked("AllCarsShop");
+					GameData.IsPackUnlocked("AllCarsShop") ||
+						Bridge.IsProductPurchased(ProductBundle);
 		}
 
 		protected override void unlock(int index, bool saveGameData, bool logAnalytics)
