@@ -357,7 +357,7 @@ public class AppEventHandler : MonoBehaviour, MobusiMediationDelegate
 					LabCave.Bridge.ScheduleNotification(NotificationsTime[i], NotificationsText[i], true, 1);
 				}
 
-				if (!ShopCharacter.Instance.IsFreeBoxAvailable())
+				if (ShopCharacter.Instance != null && !ShopCharacter.Instance.IsFreeBoxAvailable())
 				{
 					var timeDiferenceNextFreeBox = new TimeSpan(ShopCharacter.Instance.GetNextFreeBoxTime().Ticks - DateTime.UtcNow.Ticks);
 					var timeDiferenceFreeBoxReset = new TimeSpan(ShopCharacter.Instance.GetNextFreeBoxResetTime().Ticks - DateTime.UtcNow.Ticks);
@@ -517,6 +517,11 @@ public class AppEventHandler : MonoBehaviour, MobusiMediationDelegate
 
 	public void OnGameCenterAuth (bool resultIsSucceeded)
 	{
+		if (!resultIsSucceeded)
+		{
+			return;
+		}
+
         GameData.SavePlayerConnected(true);
 
         if (GameData.LoadShowingLeaderboard())

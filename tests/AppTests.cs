@@ -106,6 +106,9 @@ public class AppTests : GameTest
 		Assert.True(Gui.IsResuming() && active);
 		Assert.NotEqual("FREE", GameObject.Find("FreeBoxButton").GetComponent<UILabel>().text);
 		Assert.Contains("CancelAllLocalNotifications()", Bridge.Calls);
+		ShopCharacter.instance = null;
+		AppPause(true);
+		Assert.True(GameAttribute.gameAttribute.suspended);
 	}
 
 	[Fact]
