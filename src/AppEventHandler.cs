@@ -73,10 +73,10 @@ public class AppEventHandler : MonoBehaviour, MobusiMediationDelegate
 
 	#region Events
 	public delegate void ApplicationDidBecameActive();
-	public event AppEventHandler.ApplicationDidBecameActive OnApplicationDidBecameActive = delegate {};
+	public event ApplicationDidBecameActive OnApplicationDidBecameActive = delegate {};
 	
 	public delegate void TransactionCompleteEventHandler(bool succeeded);
-	public event AppEventHandler.TransactionCompleteEventHandler OnTransactionFinished = delegate {};
+	public event TransactionCompleteEventHandler OnTransactionFinished = delegate {};
 
 	public System.Action OnPlayerMadeAPurchase = delegate {};
 	#endregion
